@@ -352,7 +352,7 @@ public class CCenterServer : LSingleton<CCenterServer>
             json["bones"] = MShop.curBonds;
             param["data"] = JsonMapper.ToJson(json);
         }
-        string url = "http://pay.ios.example/pay_ios.php ";
+        string url = SConfig.UrlPayIos;
         GetHttpConn().Post(url, param);
         return true;
     }
@@ -934,6 +934,7 @@ public class CCenterServer : LSingleton<CCenterServer>
         {
             string msg = (string) param["retMsg"];
             LSingleton<CMessageCenter>.Instance.ShowErrorBox(msg, false);
+            return;
         }
         uint roleId = (uint) (long) param["roleId"];
         LSingleton<MRole>.Instance.eActor.actorId = roleId;
@@ -1104,6 +1105,10 @@ public class CCenterServer : LSingleton<CCenterServer>
             OnGetTokenUrlTencent);
         LSingleton<CHttpMsgDispatcher>.Instance.HttpHanderRegist("CCenterServer.OnGetOrderInfo", OnGetOrderInfo);
         LSingleton<CHttpMsgDispatcher>.Instance.HttpHanderRegist("CCenterServer.OnGetIsShowAd", OnGetIsShowAd);
+        LSingleton<CHttpMsgDispatcher>.Instance.HttpHanderRegist("CCenterServer.OnUpdateUserLastServer",
+            OnUpdateUserLastServer);
+        LSingleton<CHttpMsgDispatcher>.Instance.HttpHanderRegist("CCenterServer.OnUpdateUserRoleServer",
+            OnUpdateUserRoleServer);
 
         //sdk
         LSingleton<CHttpMsgDispatcher>.Instance.HttpHanderRegist("CCenterServer.OnPushDeviceInfo_Ad",

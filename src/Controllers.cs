@@ -1,0 +1,75 @@
+using System.Net.Sockets;
+using ProtoMsg;
+
+public class CCommon
+{
+    public enum Login_Action
+    {
+        Center_Login_End,
+    }
+
+    public Login_Action loginAction;
+
+    public void CatchPlayerLoginAction(Login_Action action)
+    {
+        loginAction = action;
+    }
+}
+
+public class CMessageCenter
+{
+    public void ShowErrorBox(string text, bool isKey)
+    {
+        LSingleton<UIErrorTips>.Instance.CreateMessageWindow(isKey ? LSingleton<MCsv>.Instance.Str(text) : text, true, 1.5f);
+    }
+}
+
+public class CShop
+{
+    public void ReChargeFunc(string order, string vivoOrder, string vivoSignature)
+    {
+        SdkFunc.Instance.Pay(order, vivoOrder, vivoSignature);
+    }
+}
+
+public class CRole
+{
+    public void CreateUI()
+    {
+        if (LSingleton<MCenterServer>.Instance.roleList.Count > 0)
+            IFUI.UISingleton<UISelectedRole>.Instance.CreateUI();
+        else
+            IFUI.UISingleton<UICreateRole>.Instance.CreateUI();
+    }
+}
+
+namespace GateServer
+{
+    /* The connection to the current server's gate. */
+    public class CGateServer
+    {
+        private TcpClient client;
+
+        public void Connect()
+        {
+            EServerInfo server = LSingleton<MCenterServer>.Instance.GetCurServerInfo();
+            if (client != null)
+                client.Close();
+            client = new TcpClient();
+            try
+            {
+                client.Connect(server.ip, server.port);
+            }
+            catch (SocketException e)
+            {
+                LUtil.LogError("gate " + server.ip + ":" + server.port + ": " + e.Message);
+                CloseCallBack();
+            }
+        }
+
+        public static void CloseCallBack()
+        {
+            LSingleton<CCenterServer>.Instance.CreateUI(NotifyType.HttpError);
+        }
+    }
+}
