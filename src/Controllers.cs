@@ -1,4 +1,5 @@
 using System.Net.Sockets;
+using ProtoBuf;
 using ProtoMsg;
 
 public class CCommon
@@ -48,6 +49,7 @@ namespace GateServer
     /* The connection to the current server's gate. */
     public class CGateServer
     {
+        private static readonly ProtoSerializer model = new ProtoSerializer();
         private TcpClient client;
 
         public void Connect()
@@ -65,6 +67,13 @@ namespace GateServer
                 LUtil.LogError("gate " + server.ip + ":" + server.port + ": " + e.Message);
                 CloseCallBack();
             }
+        }
+
+        /* Length-prefixed; the field number tells the message's type: its key plus one. */
+        public void Send(object message)
+        {
+            int key = ProtoSerializer.knownTypes[message.GetType()];
+            model.SerializeWithLengthPrefix(client.GetStream(), message, message.GetType(), PrefixStyle.Base128, key + 1);
         }
 
         public static void CloseCallBack()

@@ -18,6 +18,7 @@ public class CenterServer
     public readonly int port;
     public readonly List<NameValueCollection> requests = new List<NameValueCollection>();
     public int gateConnections;
+    public readonly List<object> gateMessages = new List<object>();
     private HttpListener http = new HttpListener();
     private TcpListener gate;
     private Dictionary<string, string> passwords = new Dictionary<string, string>();
@@ -321,12 +322,26 @@ public class CenterServer
         }
     }
 
+    /* Reads the length-prefixed messages that the client sends and prints each one's type. */
     private void ReadGate(TcpClient client)
     {
+        var model = new ProtoSerializer();
         using (client)
         {
             Stream stream = client.GetStream();
-            while (stream.ReadByte() >= 0)
+            object message;
+            try
+            {
+                while ((message = model.DeserializeWithLengthPrefix(stream, null, null, ProtoBuf.PrefixStyle.Base128, 0,
+                           field => ProtoSerializer.knownTypes.First(t => t.Value == field - 1).Key)) != null)
+                {
+                    Console.WriteLine("gate: " + message.GetType().FullName + string.Concat(message.GetType().GetFields()
+                        .Select(f => " " + f.Name + "=" + f.GetValue(message))));
+                    lock (gateMessages)
+                        gateMessages.Add(message);
+                }
+            }
+            catch (IOException)
             {
             }
         }
