@@ -22,6 +22,11 @@ public class Main : MonoSingleton<Main>
         replies.Enqueue(reply);
     }
 
+    public void SetFingerActive(bool isActive)
+    {
+        LSingleton<UINewbieGuide>.Instance.Finger.SetActive(isActive);
+    }
+
     void Update()
     {
         LNHttpMsgCom.Update();

@@ -244,12 +244,22 @@ public class EActor
 {
     public uint actorId;
     public int level;
+    public ActorType type;
+    public string nick;
+    public CareerType career;
+    public Transform xform;
+    public EAvatar avatar = new EAvatar();
+    public EAttr FinalAttr = new EAttr();
+    public ActorCtrl ctrl = new ActorCtrl();
 }
 
 public class MRole
 {
     public EActor eActor = new EActor();
+    /* The hero in the scene. */
+    public EActor eRole = new EActor { type = ActorType.Role };
     public bool isAuthOK;
+    public RoleCamera camera = new RoleCamera();
 }
 
 public enum ESceneType
@@ -267,15 +277,51 @@ public enum ESceneType
     GuildWar,
 }
 
-public class MScene
+public class ECsvScene
 {
-    public ESceneType SceneType = ESceneType.Login;
+    public uint id;
+    public string name;
+    public ESceneType type;
 }
 
-/* The string table, Resources/strings. */
+public class MScene
+{
+    public ECsvScene CurScene = new ECsvScene { name = "Login", type = ESceneType.Login };
+    public uint StageId;
+    /* The scene's actors by id, the hero among them. */
+    private Dictionary<uint, EActor> actors = new Dictionary<uint, EActor>();
+    /* The ground is flat at this height. */
+    public float terrainHeight;
+
+    public ESceneType SceneType
+    {
+        get { return CurScene.type; }
+    }
+
+    public Dictionary<uint, EActor> GetAll()
+    {
+        return actors;
+    }
+
+    public float GetTerrainHeight(Vector3 pos, int layer)
+    {
+        return terrainHeight;
+    }
+}
+
+/* The string table, Resources/strings, and the data tables, Resources/<row type>, by id. */
 public class MCsv
 {
     private JsonData strings;
+    private Dictionary<string, JsonData> tables = new Dictionary<string, JsonData>();
+
+    public T Get<T>(uint id) where T : class
+    {
+        string name = typeof(T).Name;
+        if (!tables.ContainsKey(name))
+            tables[name] = JsonMapper.ToObject(((TextAsset)Resources.Load(name, typeof(TextAsset))).text);
+        return tables[name].Contains(id.ToString()) ? JsonMapper.ToObject<T>(tables[name][id.ToString()].ToJson()) : null;
+    }
 
     public string Str(string key, params object[] args)
     {

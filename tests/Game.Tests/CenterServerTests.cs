@@ -351,18 +351,18 @@ public class CenterServerTests
         Assert.True(UISingleton<UILogin>.Instance.IsActive);
 
         CloseLoginScreens();
-        LSingleton<MScene>.Instance.SceneType = ESceneType.Login;
+        LSingleton<MScene>.Instance.CurScene.type = ESceneType.Login;
         C.CreateUI(NotifyType.LoginError, "first");
         Assert.Contains("first", Game.Screen);
         Assert.False(UISingleton<UILogin>.Instance.IsActive || UISingleton<UIRegister>.Instance.IsActive);
-        LSingleton<MScene>.Instance.SceneType = ESceneType.PVE;
+        LSingleton<MScene>.Instance.CurScene.type = ESceneType.PVE;
         Cache.IsLogin = true;
         C.CreateUI(NotifyType.LoginError, "second");
         Assert.True(UISingleton<UILogin>.Instance.IsActive);
         Cache.IsLogin = false;
         C.CreateUI(NotifyType.LoginError);
         Assert.True(UISingleton<UIRegister>.Instance.IsActive);
-        LSingleton<MScene>.Instance.SceneType = ESceneType.Login;
+        LSingleton<MScene>.Instance.CurScene.type = ESceneType.Login;
 
         string url = SConfig.UrlCenterServer;
         SConfig.UrlCenterServer = "http://127.0.0.1:1/";

@@ -60,6 +60,16 @@ public static class Game
         }
     }
 
+    /* Waits for the gate stand-in to have read a message that matches. */
+    public static bool GateRead<T>(Func<T, bool> match)
+    {
+        return Until(() =>
+        {
+            lock (Server.gateMessages)
+                return Server.gateMessages.OfType<T>().Any(match);
+        });
+    }
+
     public static NameValueCollection Last(string act)
     {
         lock (Server.requests)

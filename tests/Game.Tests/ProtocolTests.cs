@@ -57,8 +57,8 @@ public class ProtocolTests
         var gate = LSingleton<CGateServer>.Instance;
         gate.Connect();
         gate.Send(new HeroSoulRaidDoRaidConfirm { targetNick = "Foe" });
-        gate.Send(new GetActRewardReq { activityId = 19, giftId = 1 });
-        Assert.True(Game.Until(() => Game.Server.gateMessages.OfType<GetActRewardReq>().Any(m => m.giftId == 1)));
-        Assert.Equal("Foe", Game.Server.gateMessages.OfType<HeroSoulRaidDoRaidConfirm>().Last().targetNick);
+        gate.Send(new GetActRewardReq { activityId = 23, giftId = 5 });
+        Assert.True(Game.GateRead<HeroSoulRaidDoRaidConfirm>(m => m.targetNick == "Foe"));
+        Assert.True(Game.GateRead<GetActRewardReq>(m => m.activityId == 23 && m.giftId == 5));
     }
 }
