@@ -35,12 +35,10 @@ public class CShop
 
 public class CRole
 {
+    /* UISelectedRole where the server has roles, else UICreateRole. */
     public void CreateUI()
     {
-        if (LSingleton<MCenterServer>.Instance.roleList.Count > 0)
-            IFUI.UISingleton<UISelectedRole>.Instance.CreateUI();
-        else
-            IFUI.UISingleton<UICreateRole>.Instance.CreateUI();
+        LSingleton<CCenterServer>.Instance.OnSelectServer(null);
     }
 }
 

@@ -134,7 +134,6 @@ public class FUISprite
 
     public bool Active
     {
-        get { return GameObj.activeSelf; }
         set { GameObj.SetActive(value); }
     }
 
