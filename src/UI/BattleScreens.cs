@@ -98,7 +98,18 @@ public class UIHintWindow : ErrorSingleton<UIHintWindow>
     {
         CreateUI();
         UILogin.AddLabel(Center, "hint", text);
-        new FUIButton(Center, 3072, LSingleton<MCsv>.Instance.Str("sure"), 11101610).AddEvent(FEventType.OnPress, onSure, arg);
-        new FUIButton(Center, 3072, LSingleton<MCsv>.Instance.Str("close"), 11101610).AddEvent(FEventType.OnPress, onClose, arg);
+        new FUIButton(Center, 3072, LSingleton<MCsv>.Instance.Str("sure"), 11101610).AddEvent(FEventType.OnPress, CloseThen(onSure), arg);
+        new FUIButton(Center, 3072, LSingleton<MCsv>.Instance.Str("close"), 11101610).AddEvent(FEventType.OnPress, CloseThen(onClose), arg);
+    }
+
+    /* A release closes the window, then the callback has it. */
+    private FUIEventHandler CloseThen(FUIEventHandler handler)
+    {
+        return (obj, arg, isPress) =>
+        {
+            if (!(bool)isPress)
+                DestoryUI();
+            handler(obj, arg, isPress);
+        };
     }
 }

@@ -229,8 +229,12 @@ public class BattleDoneTests
         Assert.True(LSingleton<UINewbieGuide>.Instance.Finger.activeSelf);
         Frames(1.2f);
         Assert.Contains("You lost. A blood stone would have helped.", Game.Screen);
-        Press("OK", false);
+        GameObject.Find("OK").SendMessage("OnPress", true);
+        Assert.True(UIHintWindow.Instance.IsActive);
+        GameObject.Find("OK").SendMessage("OnPress", false);
         Assert.Equal(ESceneType.World, LSingleton<MScene>.Instance.SceneType);
+        Assert.False(UIHintWindow.Instance.IsActive);
+        Assert.DoesNotContain("You lost.", Game.Screen);
 
         Battle(ESceneType.Purgatory);
         UIBattleDone.Instance.Show(UIBattleDone.Type.Fail, 501);
