@@ -792,6 +792,8 @@ public class CCenterServer : LSingleton<CCenterServer>
     {
         if (param["retCode"].ToInt32() != 0)
         {
+            LSingleton<UIMomentLoad>.Instance.DestoryUI();
+            LSingleton<CMessageCenter>.Instance.ShowErrorBox((string) param["retMsg"], false);
             return;
         }
         if (param.Contains("serverList"))
@@ -920,7 +922,7 @@ public class CCenterServer : LSingleton<CCenterServer>
 
         var param = new Dictionary<string, string>();
         param["act"] = "createRole";
-        param["nick"] = Convert.ToBase64String(Encoding.Default.GetBytes(nick));
+        param["nick"] = Convert.ToBase64String(Encoding.UTF8.GetBytes(nick));
         param["job"] = job.ToString();
         param["token"] = token;
         param["serverId"] = serverInfo.id.ToString();
