@@ -352,8 +352,7 @@ public class CCenterServer : LSingleton<CCenterServer>
             json["bones"] = MShop.curBonds;
             param["data"] = JsonMapper.ToJson(json);
         }
-        string url = SConfig.UrlPayIos;
-        GetHttpConn().Post(url, param);
+        GetHttpConn().Post(SConfig.UrlPayIos, param);
         return true;
     }
 
@@ -778,7 +777,6 @@ public class CCenterServer : LSingleton<CCenterServer>
     public void GetServerList(int page = 0)
     {
         LSingleton<UIMomentLoad>.Instance.Create(10f);
-        string token = LSingleton<MCenterServer>.Instance.GetCenterServerUserInfo().token;
         var param = new Dictionary<string, string>();
         param["act"] = "getServerList";
         param["page"] = page.ToString();
@@ -841,7 +839,7 @@ public class CCenterServer : LSingleton<CCenterServer>
                 //Maintain
                 bool isExit = false;
                 if (param.Contains("is_exit"))
-                    isExit = param["is_exit"].ToInt32() == 1 ? true : false;
+                    isExit = param["is_exit"].ToInt32() == 1;
                 serverInfo.isExit = isExit;
                 if (param.Contains("maintain_note"))
                 {
