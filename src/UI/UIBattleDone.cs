@@ -111,12 +111,12 @@ public class UIBattleDone : UISingleton<UIBattleDone>
                     // The collider is turned off so the win screen does not block input.
                     BoxCollider.enabled = false;
                     OnSuccedFxDone();
-                    string tiLi = "";
+                    string title = "";
                     switch (LSingleton<MScene>.Instance.CurScene.type)
                     {
                         case ESceneType.PVE:
                             {
-                                tiLi = "[ffffff]" + LSingleton<MScene>.Instance.CurScene.name;
+                                title = "[ffffff]" + LSingleton<MScene>.Instance.CurScene.name;
                                 if (LSingleton<MScene>.Instance.StageId != 0)
                                 {
                                     ECsvInstance ins = LSingleton<MCsv>.Instance.Get<ECsvInstance>(LSingleton<MScene>.Instance.StageId);
@@ -124,32 +124,32 @@ public class UIBattleDone : UISingleton<UIBattleDone>
                                     {
                                         case EStageDegree.Common:
                                             {
-                                                tiLi += "[-][52fe9c](" + LSingleton<MCsv>.Instance.Str("common") + ")[-][ffffff]";
+                                                title += "[-][52fe9c](" + LSingleton<MCsv>.Instance.Str("common") + ")[-][ffffff]";
                                             }
                                             break;
                                         case EStageDegree.Hard:
                                             {
-                                                tiLi += "[-][e368ff](" + LSingleton<MCsv>.Instance.Str("hard") + ")[-][ffffff]";
+                                                title += "[-][e368ff](" + LSingleton<MCsv>.Instance.Str("hard") + ")[-][ffffff]";
                                             }
                                             break;
                                         case EStageDegree.Elite:
                                             {
-                                                tiLi += "[-][fe1e1c](" + LSingleton<MCsv>.Instance.Str("elite") + ")[-][ffffff]";
+                                                title += "[-][fe1e1c](" + LSingleton<MCsv>.Instance.Str("elite") + ")[-][ffffff]";
                                             }
                                             break;
                                         default:
                                             {
-                                                tiLi += "[-][52fe9c](" + LSingleton<MCsv>.Instance.Str("common") + ")[-][ffffff]";
+                                                title += "[-][52fe9c](" + LSingleton<MCsv>.Instance.Str("common") + ")[-][ffffff]";
                                             }
                                             break;
                                     }
                                 }
                                 else
                                 {
-                                    tiLi += "[-][52fe9c](" + LSingleton<MCsv>.Instance.Str("common") + ")[-][ffffff]";
+                                    title += "[-][52fe9c](" + LSingleton<MCsv>.Instance.Str("common") + ")[-][ffffff]";
                                 }
 
-                                tiLi += LSingleton<MCsv>.Instance.Str("battlePass") + "[-]";
+                                title += LSingleton<MCsv>.Instance.Str("battlePass") + "[-]";
                             }
                             break;
                         case ESceneType.Hunter:
@@ -158,7 +158,7 @@ public class UIBattleDone : UISingleton<UIBattleDone>
                                 // scene 1234 reads hunter 4.
                                 uint hunterid = LSingleton<MScene>.Instance.CurScene.id % 10;
                                 ECsvHunter entHunter = LSingleton<MCsv>.Instance.Get<ECsvHunter>(hunterid);
-                                tiLi = LSingleton<MCsv>.Instance.Str("battle_done_hunter", entHunter.name);
+                                title = LSingleton<MCsv>.Instance.Str("battle_done_hunter", entHunter.name);
                             }
                             break;
                         case ESceneType.Team:
@@ -167,7 +167,7 @@ public class UIBattleDone : UISingleton<UIBattleDone>
                                 // stage 120.
                                 uint stageId = LSingleton<MScene>.Instance.CurScene.id * 10;
                                 ECsvInstance ins = LSingleton<MCsv>.Instance.Get<ECsvInstance>(stageId);
-                                tiLi = LSingleton<MCsv>.Instance.Str("battle_done_hunter", ins.boss);
+                                title = LSingleton<MCsv>.Instance.Str("battle_done_hunter", ins.boss);
                             }
                             break;
                         case ESceneType.Qualifying:
@@ -175,13 +175,13 @@ public class UIBattleDone : UISingleton<UIBattleDone>
                             {
 
                                 // The title uses the nick of the first Player actor found. If
-                                // there is none, the title stays empty and line 198 skips it.
+                                // there is none, the title stays empty and is not shown.
                                 Dictionary<uint, EActor> all = LSingleton<MScene>.Instance.GetAll();
                                 foreach (EActor item in all.Values)
                                 {
                                     if (item.type == ActorType.Player)
                                     {
-                                        tiLi = LSingleton<MCsv>.Instance.Str("battle_done_qualifying", item.nick);
+                                        title = LSingleton<MCsv>.Instance.Str("battle_done_qualifying", item.nick);
                                         break;
                                     }
                                 }
@@ -189,12 +189,12 @@ public class UIBattleDone : UISingleton<UIBattleDone>
                             break;
                         case ESceneType.Purgatory:
                             {
-                                tiLi = LSingleton<MCsv>.Instance.Str("battle_done_purgatory", LSingleton<MScene>.Instance.CurScene.name);
+                                title = LSingleton<MCsv>.Instance.Str("battle_done_purgatory", LSingleton<MScene>.Instance.CurScene.name);
                             }
                             break;
                         case ESceneType.Pata:
                             {
-                                tiLi = LSingleton<MCsv>.Instance.Str("pata_3", LSingleton<MPata>.Instance.ChallengeLevel.ToString());
+                                title = LSingleton<MCsv>.Instance.Str("pata_3", LSingleton<MPata>.Instance.ChallengeLevel.ToString());
                             }
                             break;
                         case ESceneType.HeroSoulRaid:
@@ -206,7 +206,7 @@ public class UIBattleDone : UISingleton<UIBattleDone>
                                 var confirmationMessage = UIHeroSoulRaidConfirmation.Instance.RaidConfirmationMessage;
                                 if (confirmationMessage != null)
                                 {
-                                    tiLi = LSingleton<MCsv>.Instance.Str("herosoulraid_raid_success", confirmationMessage.targetNick);
+                                    title = LSingleton<MCsv>.Instance.Str("herosoulraid_raid_success", confirmationMessage.targetNick);
                                 }
                             }
                             catch (System.Exception e)
@@ -216,13 +216,13 @@ public class UIBattleDone : UISingleton<UIBattleDone>
                             break;
                         default:
                             {
-                                tiLi = LSingleton<MCsv>.Instance.Str("battle_done_qualifying", LSingleton<MScene>.Instance.CurScene.name);
+                                title = LSingleton<MCsv>.Instance.Str("battle_done_qualifying", LSingleton<MScene>.Instance.CurScene.name);
                             }
                             break;
                     }
                     // An empty title is never shown. This happens in the raid case when there is
                     // no confirmation message.
-                    if (!string.IsNullOrEmpty(tiLi)) LSingleton<UISceneLabel>.Instance.ShowSceneName(tiLi);
+                    if (!string.IsNullOrEmpty(title)) LSingleton<UISceneLabel>.Instance.ShowSceneName(title);
                     LSingleton<CAudio>.Instance.PlayVoice(VOICE_T.WIN);
                 }
                 break;
@@ -454,12 +454,12 @@ public class UIBattleDone : UISingleton<UIBattleDone>
         FUISprite hp = FUI.SpriteWithId(lefTop, 2013, Pivot.Left, new FVector4(0, 0, 82, -25));
         hp.Type = UISprite.Type.Filled;
         hp.FillDirection = UISprite.FillDirection.Horizontal;
-        hp.FillAmount = (float)eActor.FinalAttr.hp / (float)eActor.FinalAttr.hpmax;
+        hp.FillAmount = (float)eActor.FinalAttr.hp / eActor.FinalAttr.hpmax;
 
         FUISprite mp = FUI.SpriteWithId(lefTop, 2014, Pivot.Left, new FVector4(0, 0, 89, -44));
         mp.Type = UISprite.Type.Filled;
         mp.FillDirection = UISprite.FillDirection.Horizontal;
-        mp.FillAmount = (float)eActor.FinalAttr.mp / (float)eActor.FinalAttr.mpmax;
+        mp.FillAmount = (float)eActor.FinalAttr.mp / eActor.FinalAttr.mpmax;
 
         if (!FUITool.UICamera.enabled) FUITool.UICamera.enabled = true;
 
@@ -517,12 +517,12 @@ public class UIBattleDone : UISingleton<UIBattleDone>
             // 80% or more gives three. For example, 450/1000 HP is 0.45 and gives one star.
             ts[0] = true;
             target = 1;
-            if ((float)LSingleton<MRole>.Instance.eRole.FinalAttr.hp / (float)LSingleton<MRole>.Instance.eRole.FinalAttr.hpmax >= 0.5f)
+            if ((float)LSingleton<MRole>.Instance.eRole.FinalAttr.hp / LSingleton<MRole>.Instance.eRole.FinalAttr.hpmax >= 0.5f)
             {
                 ts[1] = true;
                 target = 2;
             }
-            if ((float)LSingleton<MRole>.Instance.eRole.FinalAttr.hp / (float)LSingleton<MRole>.Instance.eRole.FinalAttr.hpmax >= 0.8f)
+            if ((float)LSingleton<MRole>.Instance.eRole.FinalAttr.hp / LSingleton<MRole>.Instance.eRole.FinalAttr.hpmax >= 0.8f)
             {
                 ts[2] = true;
                 target = 3;
@@ -594,7 +594,7 @@ public class UIBattleDone : UISingleton<UIBattleDone>
                 // FinishGold already includes the VIP bonus. The base is gold divided by the rate,
                 // rounded up, and the bonus is the rest. For example, 150 gold at rate 1.5 gives a
                 // base of 100 and a label of "100 (VIP +50)".
-                int reward = LSingleton<MBattle>.Instance.FinishGold - Mathf.CeilToInt(((float)LSingleton<MBattle>.Instance.FinishGold) / rate);
+                int reward = LSingleton<MBattle>.Instance.FinishGold - Mathf.CeilToInt(LSingleton<MBattle>.Instance.FinishGold / rate);
 
                 new FUILabel(rewardBase, (LSingleton<MBattle>.Instance.FinishGold - reward).ToString() + "[10101015] (VIP +" +
                     reward.ToString() + ")[-]", passRewardFontId, Pivot.Left, new FVector2(-226, -60));
@@ -616,7 +616,7 @@ public class UIBattleDone : UISingleton<UIBattleDone>
                 float rate = LSingleton<CVip>.Instance.GetRate(MVip.VIP_PRIVILEGE.STATE_EXP_RATE);
                 // The same split is used for experience. For example, 121 exp at rate 1.2 gives a
                 // base of 101 and a bonus of 20.
-                int reward = LSingleton<MBattle>.Instance.FinishExp - Mathf.CeilToInt(((float)LSingleton<MBattle>.Instance.FinishExp) / rate);
+                int reward = LSingleton<MBattle>.Instance.FinishExp - Mathf.CeilToInt(LSingleton<MBattle>.Instance.FinishExp / rate);
 
                 new FUILabel(rewardBase, (LSingleton<MBattle>.Instance.FinishExp - reward).ToString() + "[10101015] (VIP +" +
                     reward.ToString() + ")[-]", passRewardFontId, Pivot.Left, new FVector2(-226, -100));
